@@ -75,7 +75,7 @@ namespace Werkstattplaner.Utilities
         /// Despite its name, this keeps year and month and resets to the first of the month, e.g.
         /// 2020-03-17 14:05 becomes 2020-03-01 00:00.
         /// </summary>
-        public static DateTime DiscardDayTime(DateTime d)
+        public static DateTime DiscardDayTime(this DateTime d)
         {
             return new DateTime(d.Year, d.Month, 1, 0, 0, 0);
         }
@@ -90,12 +90,12 @@ namespace Werkstattplaner.Utilities
             return d.Value.Date;
         }
 
-        public static int CompareDays(DateTime dt1, DateTime dt2)
+        public static int CompareDays(this DateTime dt1, DateTime dt2)
         {
             return DateTime.Compare(DateTimeHelper.DiscardTime(dt1).Value, DateTimeHelper.DiscardTime(dt2).Value);
         }
 
-        public static int CompareYearMonth(DateTime dt1, DateTime dt2)
+        public static int CompareYearMonth(this DateTime dt1, DateTime dt2)
         {
             // Gives the difference in months, e.g. (2021-02, 2020-11) gives 12 + (2 - 11) = 3.
             // Negative when dt1 is earlier.
@@ -146,7 +146,7 @@ namespace Werkstattplaner.Utilities
         /// <summary>
         /// Seconds are kept and milliseconds dropped; the DateTimeKind becomes Unspecified.
         /// </summary>
-        public static DateTime CombineDateAndTime(DateTime date, DateTime Time)
+        public static DateTime CombineDateAndTime(this DateTime date, DateTime Time)
         {
             return new DateTime(date.Year, date.Month, date.Day, Time.Hour, Time.Minute, Time.Second);
         }

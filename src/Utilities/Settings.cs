@@ -5,7 +5,7 @@ using System.Security.Principal;
 using System.Text;
 using System.Windows;
 
-namespace Werkstattplaner
+namespace Werkstattplaner.Utilities
 {
     /// <summary>
     /// Wraps the user settings; every setter saves immediately, so each assignment is written to
@@ -228,6 +228,46 @@ namespace Werkstattplaner
             set
             {
                 Properties.Settings.Default.EntryWindowSize = value;
+                Properties.Settings.Default.Save();
+            }
+        }
+
+        public static bool WindowSettingsSaved
+        {
+            get { return Properties.Settings.Default.WindowSettingsSaved; }
+            set
+            {
+                Properties.Settings.Default.WindowSettingsSaved = value;
+                Properties.Settings.Default.Save();
+            }
+        }
+
+        public static string APIBaseURL
+        {
+            get { return Properties.Settings.Default.APIBaseURL; }
+        }
+
+        public static string APIBaseURLWithVersion
+        {
+            get { return APIBaseURL + "/" + Properties.Settings.Default.APIVersion; }
+        }
+
+        public static string Token
+        {
+            get { return Properties.Settings.Default.Token; }
+            set
+            {
+                Properties.Settings.Default.Token = value;
+                Properties.Settings.Default.Save();
+            }
+        }
+
+        public static string Workshop
+        {
+            get { return Properties.Settings.Default.Workshop; }
+            set
+            {
+                Properties.Settings.Default.Workshop = value;
                 Properties.Settings.Default.Save();
             }
         }
