@@ -92,7 +92,7 @@ namespace Werkstattplaner
 
                     // Connects without a database in the connection string, so this session does
                     // not hold the database that a restore replaces.
-                    Server server = new Server(new ServerConnection(new SqlConnection(Settings.SqlConnectionStringWithoutDatabase)));
+                    Server server = new Server(new ServerConnection(new SqlConnection(Utilities.Settings.SqlConnectionStringWithoutDatabase)));
 
 
 
@@ -100,12 +100,12 @@ namespace Werkstattplaner
                     {
                         // SQL Server refuses a restore while other sessions use the database, so
                         // they are ended first.
-                        server.KillAllProcesses(Settings.SqlDatabase);
+                        server.KillAllProcesses(Utilities.Settings.SqlDatabase);
 
                         Restore restore = new Restore
                         {
                             Action = RestoreActionType.Database,
-                            Database = Settings.SqlDatabase
+                            Database = Utilities.Settings.SqlDatabase
                         };
 
                         restore.Devices.AddDevice(txtFile.Text, DeviceType.File);
@@ -123,7 +123,7 @@ namespace Werkstattplaner
                         Backup backup = new Backup
                         {
                             Action = BackupActionType.Database,
-                            Database = Settings.SqlDatabase
+                            Database = Utilities.Settings.SqlDatabase
                         };
 
                         backup.Devices.AddDevice(txtFile.Text, DeviceType.File);

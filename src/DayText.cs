@@ -1,8 +1,9 @@
 using Dapper;
 using System.Data.SqlClient;
 using System;
+using Werkstattplaner.Utilities;
 
-namespace Werkstattplaner
+namespace Werkstattplaner.Sql
 {
     public class DayText
     {

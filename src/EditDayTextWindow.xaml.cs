@@ -5,6 +5,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
+using Werkstattplaner.Sql;
+using Werkstattplaner.Utilities;
 
 namespace Werkstattplaner
 {

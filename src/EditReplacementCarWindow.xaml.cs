@@ -5,6 +5,8 @@ using System.ComponentModel;
 using System.Data;
 using System.Windows;
 using System.Windows.Media;
+using Werkstattplaner.Sql;
+using Werkstattplaner.Utilities;
 
 namespace Werkstattplaner
 {

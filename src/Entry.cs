@@ -3,8 +3,9 @@ using System;
 using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
+using Werkstattplaner.Utilities;
 
-namespace Werkstattplaner
+namespace Werkstattplaner.Sql
 {
     public class Entry
     {

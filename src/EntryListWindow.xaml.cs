@@ -7,6 +7,8 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using Werkstattplaner.Sql;
+using Werkstattplaner.Utilities;
 
 namespace Werkstattplaner
 {

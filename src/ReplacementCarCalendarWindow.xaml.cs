@@ -8,6 +8,9 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Threading;
 using Dapper;
+using Werkstattplaner.Controls;
+using Werkstattplaner.Sql;
+using Werkstattplaner.Utilities;
 
 namespace Werkstattplaner
 {

@@ -2,8 +2,9 @@ using System;
 using System.Data.SqlClient;
 using System.Linq;
 using Dapper;
+using Werkstattplaner.Utilities;
 
-namespace Werkstattplaner
+namespace Werkstattplaner.Sql
 {
     /// <summary>
     /// One booking of a replacement car for an entry. ID 0 means it is not stored yet.

@@ -4,6 +4,8 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Dapper;
+using Werkstattplaner.Sql;
+using Werkstattplaner.Utilities;
 
 namespace Werkstattplaner
 {

@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media.Animation;
+using Werkstattplaner.Utilities;
 
 namespace Werkstattplaner
 {
