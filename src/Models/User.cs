@@ -32,6 +32,11 @@ namespace Werkstattplaner.Models
         /// <returns>The user or NULL when the token is missing or no longer valid</returns>
         public static User GetCurrentUser()
         {
+            // Without a token there is nothing to ask; the JWT authenticator refuses an empty one.
+            if (string.IsNullOrEmpty(Settings.Token))
+            {
+                return null;
+            }
             var client = RestClientHelper.GetAuthRestClient(Settings.Token);
             var request = new RestRequest("user");
             var response = client.ExecuteGet<User>(request);

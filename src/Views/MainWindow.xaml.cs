@@ -191,6 +191,8 @@ namespace Werkstattplaner.Views
         /// </summary>
         private void btnSettings_Click(object sender, RoutedEventArgs e)
         {
+            // No refresh while signed out: the REST client refuses an empty token.
+            this.refreshTimer.Stop();
             SettingsWindow settingsWindow = new SettingsWindow() { Owner = this };
             settingsWindow.ShowDialog();
 
