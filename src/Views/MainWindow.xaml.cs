@@ -98,7 +98,7 @@ namespace Werkstattplaner.Views
         /// <summary>
         /// Zeigt ein Fenster modal und aktualisiert danach die Anzeige
         /// </summary>
-        private void ShowDialog(Window window)
+        private void ShowDialogAndRefresh(Window window)
         {
             window.Owner = this;
             window.ShowDialog();
@@ -137,7 +137,7 @@ namespace Werkstattplaner.Views
 
         private void NewEntryCommand_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            this.ShowDialog(new EditEntryWindow(0, this.calMonth.SelectedDate));
+            this.ShowDialogAndRefresh(new EditEntryWindow(0, this.calMonth.SelectedDate));
         }
 
         private void RefreshCommand_Executed(object sender, ExecutedRoutedEventArgs e)
@@ -147,12 +147,12 @@ namespace Werkstattplaner.Views
 
         private void rowEntry_DoubleClick(object sender, MouseButtonEventArgs e)
         {
-            this.ShowDialog(new EditEntryWindow((int)((DataGridRow)sender).Tag, this.calMonth.SelectedDate));
+            this.ShowDialogAndRefresh(new EditEntryWindow((int)((DataGridRow)sender).Tag, this.calMonth.SelectedDate));
         }
 
         private void btnEditDayText_Click(object sender, RoutedEventArgs e)
         {
-            this.ShowDialog(new EditDayTextWindow(this.calMonth.SelectedDate));
+            this.ShowDialogAndRefresh(new EditDayTextWindow(this.calMonth.SelectedDate));
         }
 
         private void btnSelectDate_Click(object sender, RoutedEventArgs e)
@@ -161,28 +161,28 @@ namespace Werkstattplaner.Views
             if (calendarSelectDialog.ShowDialog() == true)
             {
                 this.calMonth.SelectedDate = calendarSelectDialog.SelectedDate;
-                this.ShowDay();
+                this.Refresh();
             }
         }
 
         private void btnEntryList_Click(object sender, RoutedEventArgs e)
         {
-            this.ShowDialog(new EntryListWindow());
+            this.ShowDialogAndRefresh(new EntryListWindow());
         }
 
         private void btnReplacementCars_Click(object sender, RoutedEventArgs e)
         {
-            this.ShowDialog(new ReplacementCarsWindow());
+            this.ShowDialogAndRefresh(new ReplacementCarsWindow());
         }
 
         private void btnReplacementCarCalendar_Click(object sender, RoutedEventArgs e)
         {
-            this.ShowDialog(new ReplacementCarCalendarWindow());
+            this.ShowDialogAndRefresh(new ReplacementCarCalendarWindow());
         }
 
         private void btnInfo_Click(object sender, RoutedEventArgs e)
         {
-            this.ShowDialog(new InfoWindow());
+            this.ShowDialogAndRefresh(new InfoWindow());
         }
 
         /// <summary>
