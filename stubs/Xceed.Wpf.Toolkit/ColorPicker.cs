@@ -1,5 +1,5 @@
 // Stand-in for Xceed's ColorPicker: a colour typed as a name or "#AARRGGBB", shown as the box's
-// background.
+// background. Like the real picker it offers no empty choice: empty text keeps the colour it has.
 using System;
 using System.Windows;
 using System.Windows.Media;
@@ -20,7 +20,7 @@ namespace Xceed.Wpf.Toolkit
         protected override object CurrentValue
         {
             get { return SelectedColor; }
-            set { SelectedColor = (Color?)value; }
+            set { if (value != null) SelectedColor = (Color?)value; }
         }
 
         private static void OnSelectedColorChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
