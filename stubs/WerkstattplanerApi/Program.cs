@@ -91,7 +91,7 @@ workshopData.MapGet("/entries", (string workshop, string? search, string? sort, 
         list = list.Where(e => (e.Customer ?? "").Contains(search, StringComparison.OrdinalIgnoreCase) || (e.Vehicle ?? "").Contains(search, StringComparison.OrdinalIgnoreCase));
     if (date != null)
     {
-        if (!DateTime.TryParseExact(date, "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out var day))
+        if (ParseDate(date) is not DateTime day)
             return Error(422, "Ungültiges Datum.");
         list = list.Where(e => e.DateOfDelivery.Date == day);
     }
@@ -138,7 +138,7 @@ workshopData.MapGet("/day-texts", (string workshop) => dayTexts.Where(d => d.Wor
 
 workshopData.MapPost("/day-texts", (string workshop, DayTextInput input) =>
 {
-    if (!DateTime.TryParseExact(input.Date, "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out var day))
+    if (ParseDate(input.Date) is not DateTime day)
         return Error(422, "Ungültiges Datum.");
     if (FindDayText(workshop, input.Date) != null)
         return Error(422, "Für diesen Tag gibt es schon einen Tagestext.");
@@ -226,6 +226,9 @@ DateTime Now()
     return new DateTime(now.Year, now.Month, now.Day, now.Hour, now.Minute, now.Second);
 }
 
+DateTime? ParseDate(string? text) =>
+    DateTime.TryParseExact(text, "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out var day) ? day : null;
+
 DateTime? ParseDateTime(string text) =>
     DateTime.TryParseExact(text, "yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.None, out var time) ? time : null;
 
@@ -234,7 +237,7 @@ T? Find<T>(List<T> list, string workshop, int id) where T : Item => list.FirstOr
 Car? FindCar(string workshop, int id) => Find(cars, workshop, id) is Car car && !car.Deleted ? car : null;
 
 DayText? FindDayText(string workshop, string? date) =>
-    DateTime.TryParseExact(date, "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out var day)
+    ParseDate(date) is DateTime day
         ? dayTexts.FirstOrDefault(d => d.WorkshopId == workshop && d.Date == day)
         : null;
 
