@@ -128,8 +128,25 @@ namespace Werkstattplaner
             return replacementCarEntry;
         }
 
+        /// <summary>
+        /// Both dates are needed to save the entry and to show its booking in the calendar.
+        /// </summary>
+        private bool CheckDates()
+        {
+            if (dtpDateOfDelivery.Value == null || dtpDateOfPickup.Value == null)
+            {
+                MessageBox.Show("Die Felder Termin Abgabe und Termin Abholung müssen gefüllt sein.", "Fehler!", MessageBoxButton.OK, MessageBoxImage.Error);
+                return false;
+            }
+
+            return true;
+        }
+
         private bool Check()
         {
+            if (!CheckDates())
+                return false;
+
             Entry entry = GetEntryValues();
 
             if(entry.Date_of_delivery > entry.Date_of_pickup)
@@ -175,7 +192,8 @@ namespace Werkstattplaner
         }
         private void UpdateReplacementCarCalendarWindow()
         {
-            if (replacementCarCalendarWindow != null)
+            // While a picker is empty the calendar keeps the last complete dates.
+            if (replacementCarCalendarWindow != null && dtpDateOfDelivery.Value != null && dtpDateOfPickup.Value != null)
                 replacementCarCalendarWindow.CurrentReplacementCarEntry = GetReplacementCarEntryValue();
         }
 
@@ -240,7 +258,8 @@ namespace Werkstattplaner
         }
         private void btnReplacementCarCalendar_Click(object sender, RoutedEventArgs e)
         {
-            OpenReplacementCarCalendarWindow();
+            if (CheckDates())
+                OpenReplacementCarCalendarWindow();
         }
 
 

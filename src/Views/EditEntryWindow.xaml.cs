@@ -53,7 +53,7 @@ namespace Werkstattplaner.Views
                 { "inactive", "0" }
             };
 
-            replacementCars = ReplacementCar.FindAll(parameters);
+            replacementCars = ReplacementCar.FindAll(parameters) ?? new List<ReplacementCar>();
 
             if (replacementCars != null)
             {
@@ -167,7 +167,7 @@ namespace Werkstattplaner.Views
 
             entry.Id = EntryId;
 
-            // Value.Value assumes both pickers hold a value; an empty picker throws here.
+            // Value.Value assumes both pickers hold a value; the callers check that first.
             entry.DateOfDelivery = dtpDateOfDelivery.Value.Value;
             entry.DateOfPickup = dtpDateOfPickup.Value.Value;
             
@@ -206,6 +206,20 @@ namespace Werkstattplaner.Views
             replacementCarEntry.ReplacementCar = cmbReplacementCar.SelectedItem as ReplacementCar;
 
             return replacementCarEntry;
+        }
+
+        /// <summary>
+        /// Both dates are needed to save the entry and to show its booking in the calendar.
+        /// </summary>
+        private bool CheckDates()
+        {
+            if (dtpDateOfDelivery.Value == null || dtpDateOfPickup.Value == null)
+            {
+                MessageBox.Show("Die Felder Termin Abgabe und Termin Abholung müssen gefüllt sein.", "Fehler!", MessageBoxButton.OK, MessageBoxImage.Hand);
+                return false;
+            }
+
+            return true;
         }
 
         private bool Check(Entry entry, ReplacementCarEntry replacementCarEntry)
@@ -281,8 +295,8 @@ namespace Werkstattplaner.Views
         private void UpdateReplacementCarCalendarWindow()
         {
             // Keeps an open calendar window in step with the dates and car currently chosen, even
-            // before saving.
-            if (this.replacementCarCalendarWindow != null)
+            // before saving. While a picker is empty it keeps the last complete dates.
+            if (this.replacementCarCalendarWindow != null && dtpDateOfDelivery.Value != null && dtpDateOfPickup.Value != null)
             {
                 this.replacementCarCalendarWindow.CurrentReplacementCarEntry = GetReplacementCarEntryValue();
             }          
@@ -290,6 +304,11 @@ namespace Werkstattplaner.Views
 
         private void btnSave_Click(object sender, RoutedEventArgs e)
         {
+            if (!CheckDates())
+            {
+                return;
+            }
+
             Entry entry = GetEntryValues();
             ReplacementCarEntry replacementCarEntry = GetReplacementCarEntryValue();
 
@@ -383,7 +402,10 @@ namespace Werkstattplaner.Views
 
         private void btnReplacementCarCalendar_Click(object sender, RoutedEventArgs e)
         {
-            this.OpenReplacementCarCalendarWindow();
+            if (CheckDates())
+            {
+                this.OpenReplacementCarCalendarWindow();
+            }
         }
 
         private void winEditEntry_Closing(object sender, System.ComponentModel.CancelEventArgs e)
