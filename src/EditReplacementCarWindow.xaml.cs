@@ -73,8 +73,9 @@ namespace Werkstattplaner
             Id = replacementCar.ID;
             txtName.Text = replacementCar.Name;
             txtRegistrationNumber.Text = replacementCar.Registration_number;
-            // The stored colour must be a string ColorConverter can parse, such as "#FFFF3E3E".
-            clpCalendarColor.SelectedColor = (Color)ColorConverter.ConvertFromString(replacementCar.Calendar_color);
+            // The stored colour must be a string ColorConverter can parse, such as "#FFFF3E3E"; a
+            // car without one shows transparent, as in the calendar.
+            clpCalendarColor.SelectedColor = (Color)ColorConverter.ConvertFromString(replacementCar.Calendar_color ?? "Transparent");
             chbInactive.IsChecked = replacementCar.Inactive;
         }
 

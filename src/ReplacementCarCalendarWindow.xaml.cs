@@ -372,7 +372,7 @@ namespace Werkstattplaner
                     {
                         textBlock.Text += " (Inaktiv)";
                     }
-                    textBlock.Background = (Brush)new BrushConverter().ConvertFromString(replacementCar.Calendar_color);
+                    textBlock.Background = (Brush)new BrushConverter().ConvertFromString(replacementCar.Calendar_color ?? "Transparent");
                     stpReplacementCars.Children.Add(textBlock);
                 }
             }

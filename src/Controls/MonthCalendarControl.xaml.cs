@@ -287,7 +287,7 @@ namespace Werkstattplaner.Controls
                                 var textblock = new TextBlock
                                 {
                                     ToolTip = entry.ReplacementCar.Name,
-                                    Foreground = (Brush)new BrushConverter().ConvertFromString(entry.ReplacementCar.CalendarColor),
+                                    Foreground = (Brush)new BrushConverter().ConvertFromString(entry.ReplacementCar.CalendarColor ?? "Transparent"),
                                     Style = (Style)cell.FindResource("AppointmentTextResourceKey"),
                                 };
                                 cell.DayAppointments.Children.Add(textblock);

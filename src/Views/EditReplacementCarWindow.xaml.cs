@@ -81,8 +81,8 @@ namespace Werkstattplaner.Views
             txtName.Text = replacementCar.Name;
             txtRegistrationNumber.Text = replacementCar.RegistrationNumber;
             // ConvertFromString throws on a malformed value, so every stored CalendarColor must be
-            // a parseable colour string.
-            clpCalendarColor.SelectedColor = (Color)ColorConverter.ConvertFromString(replacementCar.CalendarColor);
+            // a parseable colour string; a car without one shows transparent, as in the calendar.
+            clpCalendarColor.SelectedColor = (Color)ColorConverter.ConvertFromString(replacementCar.CalendarColor ?? "Transparent");
             chbInactive.IsChecked = replacementCar.Inactive;
         }
 
