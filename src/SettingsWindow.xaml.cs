@@ -71,10 +71,9 @@ namespace Werkstattplaner
             }
 
             bool changedSql = false;
-            // Only a change to server, database, authentication mode or user name triggers a test
-            // connection; a changed password alone is neither tested nor saved, because it is not
-            // part of this check.
-            if (txtSqlServer.Text != Settings.SqlServer || txtSqlDatabase.Text != Settings.SqlDatabase || chbSqlTrusedConnection.IsChecked != Settings.SqlTrustedConnection || txtSqlUsername.Text != Settings.SqlUsername)
+            // A change to server, database, authentication mode or user name, or a password typed
+            // in (the box starts empty), triggers a test connection.
+            if (txtSqlServer.Text != Settings.SqlServer || txtSqlDatabase.Text != Settings.SqlDatabase || chbSqlTrusedConnection.IsChecked != Settings.SqlTrustedConnection || txtSqlUsername.Text != Settings.SqlUsername || txtSqlPassword.Password != "")
             {
                 changedSql = true;
                 try
