@@ -3,6 +3,7 @@ using Microsoft.SqlServer.Management.Common;
 using Microsoft.SqlServer.Management.Smo;
 using Microsoft.Win32;
 using System;
+using System.Threading.Tasks;
 using System.Windows;
 
 namespace Werkstattplaner
@@ -51,7 +52,8 @@ namespace Werkstattplaner
 
         private void CompletionStatusInPercent(object sender, PercentCompleteEventArgs args)
         {
-            prbProgress.Value = args.Percent;
+            // Raised on the worker thread that runs the backup or restore.
+            Dispatcher.Invoke(() => prbProgress.Value = args.Percent);
         }
         #endregion
 
@@ -82,13 +84,15 @@ namespace Werkstattplaner
             
         }
 
-        private void btnBackup_Click(object sender, RoutedEventArgs e)
+        private async void btnBackup_Click(object sender, RoutedEventArgs e)
         {
             if (Check())
             {
                 try
                 {
                     prbProgress.Value = 0;
+                    // Disabled while the operation runs, so it is not started twice; an error enables it.
+                    btnBackup.IsEnabled = false;
 
                     // Connects without a database in the connection string, so this session does
                     // not hold the database that a restore replaces.
@@ -114,7 +118,8 @@ namespace Werkstattplaner
                         // PercentComplete drives the progress bar while the operation runs.
                         restore.PercentComplete += CompletionStatusInPercent;
 
-                        restore.SqlRestore(server);
+                        // Off the UI thread, so the window keeps repainting the progress bar.
+                        await Task.Run(() => restore.SqlRestore(server));
 
                         MessageBox.Show("Sicherung erfolgreich wiederhergestellt.", "Erfolg", MessageBoxButton.OK, MessageBoxImage.Asterisk);
                     }
@@ -133,7 +138,7 @@ namespace Werkstattplaner
                         backup.Initialize = true;
                         backup.PercentComplete += CompletionStatusInPercent;
 
-                        backup.SqlBackup(server);
+                        await Task.Run(() => backup.SqlBackup(server));
 
                         MessageBox.Show("Sicherung erfolgreich erstellt.", "Erfolg", MessageBoxButton.OK, MessageBoxImage.Asterisk);
                     }
@@ -148,6 +153,7 @@ namespace Werkstattplaner
                     // Adds the inner exception's message, if any, which can carry the server's own
                     // error text.
                     MessageBox.Show($"{ex.Message}\n\n{ex.InnerException?.Message}", "Fehler", MessageBoxButton.OK, MessageBoxImage.Hand);
+                    btnBackup.IsEnabled = true;
                 }
 
 
