@@ -81,7 +81,9 @@ namespace Werkstattplaner
                 queryString += $" ORDER BY {sortColumn}";
 
                 // OFFSET must not go negative. Page 3 skips 40 rows and fetches the next 20;
-                // OFFSET/FETCH needs the ORDER BY added above.
+                // OFFSET/FETCH needs the ORDER BY added above. A page past the last, e.g. after its
+                // only entry was deleted, becomes the last.
+                if (Page > MaxPage) Page = MaxPage;
                 if (Page < 1) Page = 1;
                 queryString += $" OFFSET {PAGE_SIZE * (Page - 1)} ROWS FETCH NEXT {PAGE_SIZE} ROWS ONLY";
 

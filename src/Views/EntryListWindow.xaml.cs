@@ -66,6 +66,12 @@ namespace Werkstattplaner.Views
             // MaxPage comes from the server on every load. Buttons are enabled by equality only,
             // so the prev/next handlers recheck the bounds themselves.
             this.MaxPage = entryPage.LastPage;
+            // A page past the last, e.g. after its only entry was deleted, becomes the last.
+            if (this.Page > this.MaxPage)
+            {
+                this.Page = this.MaxPage;
+                entryPage = EntryPage.FindAll(Page, PAGE_SIZE, options);
+            }
             foreach (Entry entry in entryPage.Data)
             {
                 dgrEntries.Items.Add(entry);
