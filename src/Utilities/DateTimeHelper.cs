@@ -137,7 +137,7 @@ namespace Werkstattplaner.Utilities
 
             if (date.HasValue && info != null)
             {
-                s = date.Value.ToString(info.MonthDayPattern);
+                s = date.Value.ToString(info.MonthDayPattern, info);
             }
 
             return s;

@@ -55,6 +55,24 @@ namespace Werkstattplaner.Tests
         }
 
         [Fact]
+        public void ToMonthDayPatternString_formats_in_the_given_culture_not_the_threads()
+        {
+            // The calendar windows pass the culture of their language, which may differ from the
+            // thread's.
+            CultureInfo threadCulture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("th-TH");
+
+                Assert.Equal("14. Dezember", DateTimeHelper.ToMonthDayPatternString(new DateTime(2026, 12, 14), new CultureInfo("de-DE")));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = threadCulture;
+            }
+        }
+
+        [Fact]
         public void Text_helpers_give_empty_text_without_a_date()
         {
             // Hidden calendar cells have no date and show no day number.
