@@ -43,6 +43,8 @@ namespace Werkstattplaner.Views
                 else
                 {
                     MessageBox.Show("Anmeldung nicht möglich." + "\n\n" + "Bitte E-Mail Adresse bestätigen.", "Anmeldung fehlgeschlagen!", MessageBoxButton.OK, MessageBoxImage.Hand);
+                    // Not signed in: closing asks again and the caller gets no Auth.
+                    Auth = null;
                 }
             }
             else
