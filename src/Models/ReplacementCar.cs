@@ -149,7 +149,8 @@ namespace Werkstattplaner.Models
             var response = client.ExecuteGet<List<ReplacementCar>>(request);
             if (response.IsSuccessful)
             {
-                return response.Data;
+                // A body without a list gives an empty one too; every caller takes a list.
+                return response.Data ?? new List<ReplacementCar>();
             }
             // An error gives an empty list, as in Entry.FindAll.
             return new List<ReplacementCar>();

@@ -53,7 +53,7 @@ namespace Werkstattplaner.Views
                 { "inactive", "0" }
             };
 
-            replacementCars = ReplacementCar.FindAll(parameters) ?? new List<ReplacementCar>();
+            replacementCars = ReplacementCar.FindAll(parameters);
 
             if (replacementCars != null)
             {
